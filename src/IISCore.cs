@@ -972,6 +972,20 @@ namespace Obrovik
         /// <returns></returns>
         public string SITE_SetIpSecurity(string strSiteName, string strIpContent, string strIpAllowAll)
         {
+            Site s = iisManager.Sites[strSiteName];
+            if (s == null)
+            {
+                return "网站" + strSiteName + "不存在";
+            }
+            Configuration applicationHostConfiguration = iisManager.GetApplicationHostConfiguration();
+            return SITE_SetIpSecurity(applicationHostConfiguration.GetSection("system.webServer/security/ipSecurity", strSiteName), strIpContent, strIpAllowAll);
+        }
+
+        /// <summary>
+        /// 按IP列表重写ipSecurity节，网站和FTP目录共用
+        /// </summary>
+        public static string SITE_SetIpSecurity(ConfigurationSection ipsectionSection, string strIpContent, string strIpAllowAll)
+        {
             string strReturn = "";
             string strAllow = "true";
             // When unlisted addresses are allowed, the listed ones become deny entries. Otherwise
@@ -996,13 +1010,6 @@ namespace Obrovik
             string strIP = "";
             string strMask = "";
             int iIndex = 0;
-            Site s = iisManager.Sites[strSiteName];
-            if (s == null)
-            {
-                return "网站" + strSiteName + "不存在";
-            }
-            Configuration applicationHostConfiguration = iisManager.GetApplicationHostConfiguration();
-            ConfigurationSection ipsectionSection = applicationHostConfiguration.GetSection("system.webServer/security/ipSecurity", strSiteName);
             ConfigurationElementCollection ipCollection = ipsectionSection.GetCollection();
             // The list is rebuilt from scratch each call. An empty input combined with
             // allowUnlisted false therefore denies everyone.
