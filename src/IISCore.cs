@@ -279,7 +279,7 @@ namespace Obrovik
         /// </summary>
         public string SITE_SetState(string strSiteName, string strStartFlag = "Start")
         {
-            strStartFlag.Trim();
+            strStartFlag = strStartFlag.Trim();
             strStartFlag = strStartFlag.ToLower();
 
             // Anything other than these stop words, including an empty string, means start.
