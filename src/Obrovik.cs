@@ -925,13 +925,9 @@ namespace Obrovik
                 }
             }
 
-            /// <summary>
-            /// An empty site name already returns "0" above, so the default site name below is
-            /// never applied in this method.
-            /// </summary>
             public string OBROVIK_FtpExistsVdir(string strFtpUser,string strFtpSite)
             {
-                if (strFtpUser.Length == 0 || strFtpSite.Length == 0)
+                if (strFtpUser.Length == 0)
                 {
                     return "0";
                 }
