@@ -684,18 +684,19 @@ namespace Obrovik
                     return "参数错误。";                
                 }
 
+                string strError = "";
                 try
                 {
                     using (ServerManager svrMgr = ServerManager.OpenRemote("localhost"))
                     {
                         SSLCore sslctrl = new SSLCore(svrMgr);
-                        sslctrl.CreateSSL(siteName, strDomain, strCertHash);
+                        strError = sslctrl.CreateSSL(siteName, strDomain, strCertHash);
                         // Changes from SSLCore are committed only if CreateSSL returns without
                         // throwing.
                         svrMgr.CommitChanges();
                     }
 
-                    return "";
+                    return strError;
                 }
                 catch (Exception ex)
                 {
