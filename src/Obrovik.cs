@@ -573,7 +573,9 @@ namespace Obrovik
                         IISCore iisSys = new IISCore(svrMgr);
                         if (iisSys.SITE_IsExists(strSiteName) == true)
                         {
-                            return iisSys.SITE_SetSiteLimit(strSiteName, strIisLinkNum, strBandWidth);
+                            string strError = iisSys.SITE_SetSiteLimit(strSiteName, strIisLinkNum, strBandWidth);
+                            iisSys.SaveChange();
+                            return strError;
                         }
                     }
                     return "";
