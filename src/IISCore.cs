@@ -1119,7 +1119,7 @@ namespace Obrovik
             }
             catch (Exception)
             {
-                iBandWidth = 4294967295;
+                iBandWidth = 0;//非数字与0相同，不限制
             }
             if (iBandWidth == 0)
             {
