@@ -379,10 +379,10 @@ namespace Obrovik
             ConfigurationElementCollection handlersCollection = handlersSection.GetCollection();
 
             //删掉已经存在的节点
-            for (int i = 0; i < handlersCollection.Count; i++)
+            for (int i = handlersCollection.Count - 1; i >= 0; i--)
             {
-                keyLower = (string)handlersCollection[i].GetAttributeValue("name");
-                if (keyLower == newName)
+                keyLower = ((string)handlersCollection[i].GetAttributeValue("name")).ToLower();
+                if (keyLower == newNameLower)
                 {
                     handlersCollection.RemoveAt(i);
                 }

@@ -307,6 +307,8 @@ namespace Obrovik.Tests
             Assert.Null(shtml.Attribute("scriptProcessor"));
             Assert.Equal("C:\\php\\php-cgi.exe", (string)handlers.Elements().Single(e => (string)e.Attribute("name") == "php5-map").Attribute("scriptProcessor"));
             Assert.Equal("*.cer", (string)handlers.Elements().Single(e => (string)e.Attribute("name") == "cer-map").Attribute("path"));
+            Call("OBROVIK_SiteSetAspMapping", "s1", "CER", "1");
+            Assert.Single(Section("s1", "system.webServer/handlers").Elements(), e => ((string)e.Attribute("path")).ToLower() == "*.cer");
             Call("OBROVIK_SiteSetAspMapping", "s1", "cer", "0");
             Assert.DoesNotContain(Section("s1", "system.webServer/handlers").Elements(), e => (string)e.Attribute("name") == "cer-map");
             Assert.Equal("网站不存在", Call("OBROVIK_SiteSetAspMapping", "nosuch", "cer", "1"));
