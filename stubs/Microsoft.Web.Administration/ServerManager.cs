@@ -2,7 +2,9 @@
 // installation on Windows. It holds only the members that src/ calls, and keeps the configuration
 // the way IIS does, in an applicationHost.config XML file: here, the file of that name in the
 // current directory. IIS keeps a site's running state in its service; this stand-in has none, so
-// it keeps that state in the file too, as the site's "state" attribute.
+// it keeps that state in the file too, as the site's "state" attribute. As IIS starts a committed
+// site on its own, a site without that attribute reads as started unless its serverAutoStart is
+// "false".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -399,14 +401,19 @@ namespace Microsoft.Web.Administration
         }
 
         /// <summary>
-        /// Read from the file's "state" attribute; a site never started reads as stopped.
+        /// Read from the file's "state" attribute; a site never started or stopped reads as started
+        /// unless its serverAutoStart is "false", as IIS starts such a site on its own.
         /// </summary>
         public ObjectState State
         {
             get
             {
                 ObjectState state;
-                return Enum.TryParse((string)GetAttributeValue("state"), out state) ? state : ObjectState.Stopped;
+                if (Enum.TryParse((string)GetAttributeValue("state"), out state))
+                {
+                    return state;
+                }
+                return (string)GetAttributeValue("serverAutoStart") == "false" ? ObjectState.Stopped : ObjectState.Started;
             }
         }
 

@@ -20,7 +20,7 @@ namespace Obrovik.Tests
 
             XElement site = Site("admin");
             Assert.Equal("7", (string)site.Attribute("id"));
-            Assert.Equal("Started", (string)site.Attribute("state"));
+            Assert.Equal(1L, Call("OBROVIK_SiteGetState", "admin"));
             Assert.Equal(new[] { "*:6588:127.0.0.1" }, Bindings("admin"));
             Assert.Equal(@"D:\admin\", (string)site.Descendants("virtualDirectory").Single().Attribute("physicalPath"));
             Assert.Equal("adminpool", (string)site.Element("application").Attribute("applicationPool"));
@@ -47,7 +47,7 @@ namespace Obrovik.Tests
                 "a.com, b.com:8080", "index.htm", "http://x.com", "404.htm", "100", "2", "", "1.2.3.4", "0"));
 
             XElement site = Site("s1");
-            Assert.Equal("Started", (string)site.Attribute("state"));
+            Assert.Equal(1L, Call("OBROVIK_SiteGetState", "s1"));
             Assert.Equal(new[] { "*:80:a.com", "*:8080:b.com" }, Bindings("s1"));
             Assert.Equal("100", (string)site.Element("limits").Attribute("maxConnections"));
             Assert.Equal("2097152", (string)site.Element("limits").Attribute("maxBandwidth"));
@@ -112,6 +112,7 @@ namespace Obrovik.Tests
             Assert.Equal("ok:<info><iisid>6000</iisid></info>", Call("OBROVIK_SiteReCreate", "s1", "6000", "u1", "p1", @"D:\web\again", "", "", "", "", "pool1", "0", "0", "b.com", "", "", "", "0", "0", "", "", "1"));
             Assert.Equal("6000", (string)Site("s1").Attribute("id"));
             Assert.Equal(new[] { "*:80:b.com" }, Bindings("s1"));
+            Assert.Equal(1L, Call("OBROVIK_SiteGetState", "s1"));
         }
 
         [Fact]
