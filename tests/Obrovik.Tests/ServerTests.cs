@@ -129,7 +129,7 @@ namespace Obrovik.Tests
         [Fact]
         public void AesTextComesBackOnlyWithItsKey()
         {
-            foreach (string strText in new[] { "主机大师 管理", "plain ASCII text" })
+            foreach (string strText in new[] { "网站 管理", "plain ASCII text" })
             {
                 string strCipher = (string)Call("OBROVIK_AesEncrypt", strText, "key1");
                 Assert.NotEqual(strText, strCipher);
