@@ -307,7 +307,12 @@ namespace Obrovik
                 return false;//存在安全隐患
             }
             strPath = strPath.Replace(@"/", @"\");
-            strPath = strPath.Replace(@"\\", @"\");//windows系统兼容windows / \
+            // Repeated until none is left, so runs of separators and "." steps such as
+            // "c:\\\windows" or "c:\.\windows" cannot hide a blocked folder.
+            while ((strPath.IndexOf(@"\\") != -1) || (strPath.IndexOf(@"\.\") != -1))
+            {
+                strPath = strPath.Replace(@"\\", @"\").Replace(@"\.\", @"\");//windows系统兼容windows / \
+            }
             // These are substring matches, so a blocked name anywhere in the path also rejects it,
             // not only at the start.
             if ((strPath.IndexOf(@"c:\windows") != -1) || (strPath.IndexOf(@"c:\program files") != -1) || (strPath.IndexOf(@"c:\program files (x86)") != -1)

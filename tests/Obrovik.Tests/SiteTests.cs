@@ -36,6 +36,8 @@ namespace Obrovik.Tests
         {
             Assert.Equal("参数错误", Call("OBROVIK_SiteCreateAdmin", "", "u", "p", @"D:\admin", "adminpool", "7"));
             Assert.Equal("不安全的路径", Call("OBROVIK_SiteCreateAdmin", "admin", "u", "p", @"C:\Windows\admin", "adminpool", "7"));
+            Assert.Equal("不安全的路径", Call("OBROVIK_SiteCreateAdmin", "admin", "u", "p", @"C:\.\Windows\admin", "adminpool", "7"));
+            Assert.Equal("不安全的路径", Call("OBROVIK_SiteCreateAdmin", "admin", "u", "p", @"C:\\\Users\admin", "adminpool", "7"));
             Assert.False(File.Exists("applicationHost.config"));
         }
 
