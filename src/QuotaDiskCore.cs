@@ -84,9 +84,9 @@ namespace Obrovik
             }
             else
             {
-                // Non-numeric text throws here and the exception is not caught. The size is passed
-                // as given in both the threshold and the limit.
-                iSize = Convert.ToInt64(strSizeMB);
+                // Non-numeric text throws here and the exception is not caught. The megabytes
+                // become the bytes that fsutil takes, for both the threshold and the limit.
+                iSize = Convert.ToInt64(strSizeMB) * 1024 * 1024;
                 if (iSize == 0)
                 {
                     iSize = -1;

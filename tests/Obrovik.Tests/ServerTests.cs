@@ -116,11 +116,11 @@ namespace Obrovik.Tests
 
             Assert.Equal("", Call("OBROVIK_QuotaSetSizeOfUser", "d:\\", "web user", "500"));
             Assert.Equal("", Call("OBROVIK_QuotaSetSizeOfUser", "c", "u1", "-1"));
-            Assert.Equal(new[] { "d:\tweb user\t500\t500", "c:\tu1\t0xffffffffffffffff\t0xffffffffffffffff" }, File.ReadAllLines("quota"));
+            Assert.Equal(new[] { "d:\tweb user\t524288000\t524288000", "c:\tu1\t0xffffffffffffffff\t0xffffffffffffffff" }, File.ReadAllLines("quota"));
             Call("OBROVIK_QuotaSetSizeOfUser", "d", "web user", "0");
             Assert.Equal("d:\tweb user\t0xffffffffffffffff\t0xffffffffffffffff", File.ReadAllLines("quota")[1]);
             Call("OBROVIK_QuotaSetSizeOfUser", "D", "WEB USER", "250");
-            Assert.Equal(new[] { "c:\tu1\t0xffffffffffffffff\t0xffffffffffffffff", "D:\tWEB USER\t250\t250" }, File.ReadAllLines("quota"));
+            Assert.Equal(new[] { "c:\tu1\t0xffffffffffffffff\t0xffffffffffffffff", "D:\tWEB USER\t262144000\t262144000" }, File.ReadAllLines("quota"));
 
             Assert.Equal("参数错误", Call("OBROVIK_QuotaSetSizeOfUser", "c", "u1&del", "1"));
             Assert.Equal("参数错误", Call("OBROVIK_QuotaSetSizeOfUser", "1", "u1", "1"));
