@@ -375,11 +375,12 @@ namespace Obrovik
         }
 
         /// <summary>
-        /// 60 and below are treated as the older web server that uses the directory-entry metabase.
+        /// Below 60 is treated as the older web server that uses the directory-entry metabase;
+        /// version 6.0 already ships IIS 7.
         /// </summary>
         public static bool IsIIS6()
         {
-            if (GetWindowsVersion() <= 60)
+            if (GetWindowsVersion() < 60)
             {
                 return true;
             }
