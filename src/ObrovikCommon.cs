@@ -171,11 +171,12 @@ namespace Obrovik
         public static string GetCurrWorkingDir()
         {
             // BaseDirectory already ends in a backslash, and the Replace below collapses the
-            // doubled one this append makes.
+            // doubled one this append makes. The first character is left out of it, so a network
+            // share's leading double backslash stays.
             string strDir = AppDomain.CurrentDomain.BaseDirectory + @"\";
             //屏蔽两个反斜杠的路径，直接返回。在B/S架构中，目录都是/，强制总共2个则搞出bug，譬如url为C:/web/，会返回为 C:\web\
             //正常情况下两个存在都可以识别，不存在两个，但是如果存在2个的情况下，强制全部替换存在问题。
-            strDir = strDir.Replace(@"\\", @"\");
+            strDir = strDir.Substring(0, 1) + strDir.Substring(1).Replace(@"\\", @"\");
             return strDir;
         }
 
