@@ -1923,7 +1923,7 @@ namespace Obrovik
                     }
                     catch (Exception ex)
                     {
-                        if (strError.Length > 0)
+                        if (strError.IndexOf("失败") != -1)
                         {
                             return strError;
                         }
