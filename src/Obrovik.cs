@@ -1881,7 +1881,7 @@ namespace Obrovik
 
             /// <summary>
             /// Errors are returned wrapped in an info tag so the public caller does not wrap them
-            /// again; a message set before the exception is returned in its place.
+            /// again; a failure message set before the exception is returned in its place.
             /// </summary>
             private string ObrovikCreateAdminSite(string strSiteName, string strUser, string strPass, string strPath,string strPoolName,string strIisid)
             {
@@ -1896,7 +1896,7 @@ namespace Obrovik
                     }
                     catch (Exception ex)
                     {
-                        if (strError.Length > 0)
+                        if (strError.IndexOf("失败") != -1)
                         {
                             return strError;
                         }
