@@ -21,7 +21,7 @@ namespace Obrovik
                 string strEanbled = "";
                 char chUp = Char.ToLower(strDiskName[0]);
                 char chCheck;
-                System.Management.ManagementObjectSearcher driveSearcher =
+                using System.Management.ManagementObjectSearcher driveSearcher =
                 new System.Management.ManagementObjectSearcher(
                     @"root\CIMV2", "SELECT * FROM Win32_Volume"
                    );
@@ -50,7 +50,6 @@ namespace Obrovik
                         }
                     }
                 }
-                driveSearcher.Dispose();
             }
             catch (System.Management.ManagementException)
             {
