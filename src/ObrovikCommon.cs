@@ -264,17 +264,16 @@ namespace Obrovik
                 return false;
             }
             string[] ipStr = ip.Split('.');
-            // Six parts are also accepted, but only the first four are range-checked.
-            if (ipStr.Length != 4 && ipStr.Length != 6)
+            if (ipStr.Length != 4)
             {
                 //域名解析存在bug
                 return false;
             }
             try
             {
-                // A part that is not a number, or is empty, makes int.Parse throw and the catch
-                // returns false. A negative part passes the range check.
-                if ((int.Parse(ipStr[0]) < 256) && (int.Parse(ipStr[1]) < 256) & (int.Parse(ipStr[2]) < 256) & (int.Parse(ipStr[3]) < 256))
+                // A part that is not a number, is empty or is negative makes uint.Parse throw and
+                // the catch returns false.
+                if ((uint.Parse(ipStr[0]) < 256) && (uint.Parse(ipStr[1]) < 256) & (uint.Parse(ipStr[2]) < 256) & (uint.Parse(ipStr[3]) < 256))
                     return true;////IP数字各位需小于256
                 else
                     return false;
