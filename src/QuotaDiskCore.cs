@@ -18,8 +18,8 @@ namespace Obrovik
             try
             {
                 string strVolName = "";
-                string strEanbled = "";
-                char chUp = Char.ToLower(strDiskName[0]);
+                string strEnabled = "";
+                char chDisk = Char.ToLower(strDiskName[0]);
                 char chCheck;
                 using System.Management.ManagementObjectSearcher driveSearcher =
                 new System.Management.ManagementObjectSearcher(
@@ -35,10 +35,10 @@ namespace Obrovik
                     if (strVolName.Length > 0)
                     {
                         chCheck = Char.ToLower(strVolName[0]);
-                        if (chUp == chCheck)
+                        if (chDisk == chCheck)
                         {
-                            strEanbled = String.Format("{0}", logicalDrive["QuotasEnabled"]);
-                            if (strEanbled == "True")
+                            strEnabled = String.Format("{0}", logicalDrive["QuotasEnabled"]);
+                            if (strEnabled == "True")
                             {
                                 strDisk = "1";
                             }
