@@ -984,7 +984,7 @@ namespace Obrovik
         /// <summary>
         /// 按IP列表重写ipSecurity节，网站和FTP目录共用
         /// </summary>
-        public static string SITE_SetIpSecurity(ConfigurationSection ipsectionSection, string strIpContent, string strIpAllowAll)
+        public static string SITE_SetIpSecurity(ConfigurationSection ipSecuritySection, string strIpContent, string strIpAllowAll)
         {
             string strReturn = "";
             string strAllow = "true";
@@ -1010,7 +1010,7 @@ namespace Obrovik
             string strIP = "";
             string strMask = "";
             int iIndex = 0;
-            ConfigurationElementCollection ipCollection = ipsectionSection.GetCollection();
+            ConfigurationElementCollection ipCollection = ipSecuritySection.GetCollection();
             // The list is rebuilt from scratch each call. An empty input combined with
             // allowUnlisted false therefore denies everyone.
             ipCollection.Clear();
