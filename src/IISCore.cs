@@ -239,32 +239,32 @@ namespace Obrovik
                 iIisid = 6000;
             }
 
-            bool isNew = false;
+            bool bInUse = false;
             // Probing starts at the requested id and climbs by one until no site uses it. For
             // example, requesting 6000 while 6000 and 6001 exist returns 6002.
-            long l = iIisid;
+            long lProbe = iIisid;
             while (true)
             {
-                iIisid = l;
-                isNew = false;
+                iIisid = lProbe;
+                bInUse = false;
                 for (int i = 0; i < iisManager.Sites.Count; i++)
                 {
                     try
                     {
                         if (iisManager.Sites[i].Id == iIisid)
                         {
-                            isNew = true;
+                            bInUse = true;
                             break;
                         }
                     }
                     catch
                     {
-                        isNew = false;
+                        bInUse = false;
                     }
                 }
-                if (isNew)
+                if (bInUse)
                 {
-                    l++;
+                    lProbe++;
                 }
                 else
                 {
