@@ -922,7 +922,7 @@ namespace Obrovik
             }
 
             string[] tempAr;
-            string tempIP = "";
+            string tempHost = "";
             string tempPort = "";
             for (int num = 0; num < iisManager.Sites.Count; num++)
             {
@@ -936,13 +936,13 @@ namespace Obrovik
                     tempAr = tempBindData.Split(':');
                     if (tempAr.Length > 2)
                     {
-                        tempIP = tempAr[2];
+                        tempHost = tempAr[2];
                         tempPort = tempAr[1];
-                        if (tempIP == "*")
+                        if (tempHost == "*")
                         {
-                            tempIP = "";
+                            tempHost = "";
                         }
-                        if (strData == tempIP && strPort == tempPort)
+                        if (strData == tempHost && strPort == tempPort)
                         {
                             if (bRun)
                             {
