@@ -793,7 +793,7 @@ namespace Obrovik
             // All bindings are replaced, not merged. A list that ends up empty after splitting
             // leaves the site with no bindings.
             iisManager.Sites[strSiteName].Bindings.Clear();
-            string str1 = "";
+            string strBinding = "";
             List<string> _ar = ObrovikCommon.SplitSection(strDomain, '|');
             for (int i = 0; i < _ar.Count; i++)
             {
@@ -803,15 +803,15 @@ namespace Obrovik
                 if (strData.IndexOf(':') == -1)
                 {
                     //默认所有IP，开通80端口
-                    str1 = "*:80:" + strData;
+                    strBinding = "*:80:" + strData;
                 }
                 else
                 {
                     strPort = ObrovikCommon.GetRightSubstring(strData, strData.Length - strData.IndexOf(':') - 1);
                     strData = ObrovikCommon.GetLeftSubstring(strData, strData.IndexOf(':'));
-                    str1 = "*:" + strPort + ":" + strData;
+                    strBinding = "*:" + strPort + ":" + strData;
                 }
-                iisManager.Sites[strSiteName].Bindings.Add(str1, "http");
+                iisManager.Sites[strSiteName].Bindings.Add(strBinding, "http");
             }
 
             return strReturn;
@@ -845,7 +845,7 @@ namespace Obrovik
                 return "网站" + strSiteName + "不存在";
             }
             iisManager.Sites[strSiteName].Bindings.Clear();
-            string str1 = "";
+            string strBinding = "";
             List<string> domains = ObrovikCommon.SplitSection(strDomain, '|');
             for (int i = 0; i < domains.Count; i++)
             {
@@ -861,8 +861,8 @@ namespace Obrovik
                 {
                     strPort = "80";
                 }
-                str1 = strIp + ":" + strPort + ":" + strDm;
-                iisManager.Sites[strSiteName].Bindings.Add(str1, "http");
+                strBinding = strIp + ":" + strPort + ":" + strDm;
+                iisManager.Sites[strSiteName].Bindings.Add(strBinding, "http");
             }
 
             return strReturn;
