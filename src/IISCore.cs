@@ -556,7 +556,7 @@ namespace Obrovik
             str404 = str404.Replace(" ", "");
 
             long code = 0;
-            string key = "";
+            string strReturn = "";
             Site s = iisManager.Sites[strSiteName];
             if (s == null)
             {
@@ -601,7 +601,7 @@ namespace Obrovik
                 sendingResponseNewElement["path"] = str404;
             }
             collection.Add(sendingResponseNewElement);
-            return key;
+            return strReturn;
         }
 
         /// <summary>
