@@ -1103,12 +1103,12 @@ namespace Obrovik
             }
             catch (Exception)
             {
-                iIisLinkNum = 4294967295;
+                iIisLinkNum = uint.MaxValue;
             }
             // Zero means no limit, not a limit of zero connections.
             if (iIisLinkNum == 0)
             {
-                iIisLinkNum = 4294967295;
+                iIisLinkNum = uint.MaxValue;
             }
 
             //带宽限制
@@ -1123,7 +1123,7 @@ namespace Obrovik
             }
             if (iBandWidth == 0)
             {
-                iBandWidth = 4294967295;
+                iBandWidth = uint.MaxValue;
             }
             else
             {
