@@ -105,8 +105,6 @@ namespace Obrovik
             string strReturn = "";
 
             //更改网站配置
-            Site s = iisManager.Sites[strSiteName];
-
             Configuration applicationHostConfiguration = iisManager.GetApplicationHostConfiguration();
             ConfigurationSection anonymousAuthenticationSection = applicationHostConfiguration.GetSection("system.webServer/security/authentication/anonymousAuthentication", strSiteName);
             anonymousAuthenticationSection["enabled"] = true;

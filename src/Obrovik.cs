@@ -114,8 +114,6 @@ namespace Obrovik
                     using (ServerManager svrMgr = ServerManager.OpenRemote("localhost"))
                     {
                         IISCore iisSys = new IISCore(svrMgr);
-                        // This pool object is built but not used by the listing.
-                        ApplicationPoolCore poolSys = new ApplicationPoolCore(svrMgr);
                         return iisSys.SITE_ListSites(runStatus);
 
                     }
@@ -1990,7 +1988,6 @@ namespace Obrovik
                 {
                     using (ServerManager svrMgr = ServerManager.OpenRemote("localhost"))
                     {
-                        IISCore iisSys = new IISCore(svrMgr);
                         ApplicationPoolCore appSys = new ApplicationPoolCore(svrMgr);
 
                         Site site = svrMgr.Sites[strSiteName];
@@ -2048,7 +2045,6 @@ namespace Obrovik
                 {
                     using (ServerManager svrMgr = ServerManager.OpenRemote("localhost"))
                     {
-                        IISCore iisSys = new IISCore(svrMgr);
                         ApplicationPoolCore appSys = new ApplicationPoolCore(svrMgr);
 
                         strError = appSys.POOL_Create(strPoolName, null, true);
