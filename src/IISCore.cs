@@ -924,9 +924,9 @@ namespace Obrovik
             string tempPort = "";
             for (int num = 0; num < iisManager.Sites.Count; num++)
             {
-                for (int num1 = 0; num1 < iisManager.Sites[num].Bindings.Count; num1++)
+                for (int iBinding = 0; iBinding < iisManager.Sites[num].Bindings.Count; iBinding++)
                 {
-                    tempBindData = iisManager.Sites[num].Bindings[num1].BindingInformation.ToString();
+                    tempBindData = iisManager.Sites[num].Bindings[iBinding].BindingInformation.ToString();
                     tempBindData = tempBindData.ToLower();
                     // A binding reads "ip:port:host", so index 2 is the host and index 1 is the
                     // port. The IP part is not compared, so sites on different IPs with the same
